@@ -1,0 +1,8 @@
+namespace JsonConfigs
+{
+    public class BossData
+    {
+        public int ID;
+        public string Name;
+    }
+}

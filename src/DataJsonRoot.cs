@@ -1,0 +1,8 @@
+namespace JsonConfigs
+{
+    public class DataJsonRoot
+    {
+        public TuoLuoBase[] TuoLuoBase;
+        public BossData[] BossData;
+    }
+}

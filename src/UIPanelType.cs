@@ -1,0 +1,9 @@
+public enum UIPanelType
+{
+    MainUI,
+    AutoUI,
+    OfflineUI,
+    ShopUI,
+    SetUI,
+    RankUI
+}
