@@ -91,6 +91,9 @@ public class BossItem : MonoBehaviour
     //更新血量
     public void OnUpdateBlood(Collision other)
     {
+        // A boss already below zero is dying and takes no more hits.
+        if (PlayerPrefs.GetFloat(DataEvents.Data_boss_blood) < 0)
+            return;
         int tuoluoId = other.gameObject.GetComponent<TuoLuoItem>().tuoluoId;
         MainPanel.Instace.OnUpdataBossBlood(DataManager.cgf_tuoluobase[tuoluoId].Attack);
         // The boss dies only once stored blood drops below zero; exactly zero keeps it alive.

@@ -239,6 +239,7 @@ public class MainPanel : BasePanel
                 isBuy = true;
                 OnGetGold(-DataManager.OnGetTuoLuoBuyGold(index));//所需金币
                 DataManager.OnUpdateTuoLuoBuyNumber(index);
+                GetBuyinfo();
             }
             else if (state == 0)
             {

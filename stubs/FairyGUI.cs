@@ -184,11 +184,15 @@ namespace FairyGUI
         public void PlayOneShotSound(AudioClip clip) { Debug.Log($"[audio] sound {clip?.name} at {Stage.inst.soundVolume}"); }
     }
 
-    // Runs FairyGUI's frame inside the Unity loop: tweens and transitions, then OnUpdate on the stage.
+    // Runs FairyGUI's frame late in the Unity loop: the touch that ended, tweens and transitions,
+    // then OnUpdate on the stage.
     public class StageEngine : MonoBehaviour
     {
-        void Update()
+        void LateUpdate()
         {
+            var touchEnd = Stage.inst.touchEnd;
+            Stage.inst.touchEnd = null;
+            touchEnd?.Invoke();
             GTween.Update();
             GRoot.inst.Tick();
         }
@@ -200,6 +204,7 @@ namespace FairyGUI
         internal static void Reset() { inst = new Stage(); }
         public float soundVolume = 1;
         public GObject touchTarget;
+        internal Action touchEnd;
     }
 
     public class UIContentScaler { public enum ScreenMatchMode { MatchWidthOrHeight } }

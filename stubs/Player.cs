@@ -66,7 +66,7 @@ public static class Player
                 Input.down = true;
                 Scene.Frame();
                 Input.up = true;
-                obj.onClick.Call();
+                Stage.inst.touchEnd = () => obj.onClick.Call();
                 Scene.Frame();
                 break;
             case "drag":
@@ -79,7 +79,7 @@ public static class Player
                 Input.mousePosition = Point(to);
                 Stage.inst.touchTarget = to;
                 Input.up = true;
-                (DragDropManager.inst.dragging ? DragDropManager.inst.dragAgent : from).onDragEnd.Call();
+                Stage.inst.touchEnd = () => (DragDropManager.inst.dragging ? DragDropManager.inst.dragAgent : from).onDragEnd.Call();
                 Scene.Frame();
                 break;
             case "key":

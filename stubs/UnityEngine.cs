@@ -409,7 +409,7 @@ namespace UnityEngine
             objects.Remove(go);
         }
 
-        // One frame of 0.02 s: Start, FixedUpdate, collisions, Update, timers, coroutines.
+        // One frame of 0.02 s: Start, FixedUpdate, collisions, Update, timers, coroutines, LateUpdate.
         public static void Frame()
         {
             Time.time += Time.deltaTime;
@@ -428,6 +428,7 @@ namespace UnityEngine
             }
             foreach (var c in coroutines.ToList())
                 if (!c.MoveNext()) coroutines.Remove(c);
+            SendAll("LateUpdate");
             Input.down = Input.up = false;
             Input.key = KeyCode.None;
         }
