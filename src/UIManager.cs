@@ -29,7 +29,7 @@ public class UIManager
         }
         //回到主面板时关闭其他面板
         if (uiPanelType == UIPanelType.MainUI)
-            foreach (BasePanel other in new List<BasePanel>(panels.Values))
+            foreach (BasePanel other in panels.Values)
                 if (other != panel)
                     other.Hide();
         panel.Show();
