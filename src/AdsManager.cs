@@ -5,7 +5,7 @@ using Fancy.Mob.Internal.Ads;
 
 public class AdsManager : MonoBehaviour {
 
-    public static AdsManager Instance { get; set; } = new AdsManager();
+    public static AdsManager Instance { get; set; }
 
     /// <summary>
     /// 游戏触发的激励广告
@@ -105,9 +105,10 @@ public class AdsManager : MonoBehaviour {
     /// <param name="success"></param>
     private void OnRewardedVideoComplete(bool success) {
         Debug.Log($"[激励]广告完成，领取奖励结果: {success}");
-        // Broadcast on every completion, whether success is true or false; when no ad is available
-        // nothing is sent, so callers get no event.
-        Messenger.Broadcast(event_reward);
+        // Broadcast only when the video was watched; when no ad is available nothing is sent either,
+        // so callers get no event.
+        if (success)
+            Messenger.Broadcast(event_reward);
 
     }
 
@@ -146,6 +147,7 @@ public class AdsManager : MonoBehaviour {
     /// as this object exists.
     /// </summary>
     void Awake() {
+        Instance = this;
         // 初始化
         FancyMob.Init(OnFancyMobInitialized);
     }

@@ -13,6 +13,7 @@ public class AudioSourceManager {
     public AudioSourceManager (GameManager gameManager) {
         _gameManager = gameManager;
         parent = new GameObject("Audios").transform;
+        GameObject.DontDestroyOnLoad(parent.gameObject);
     }
 
     public void ChangeVolume (int value) {

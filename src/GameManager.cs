@@ -35,6 +35,7 @@ public class GameManager : MonoBehaviour {
             MMVibrationManager.iOSInitializeHaptics();
         } else {
             Destroy(gameObject);
+            return;
         }
         //FairyGUI跨平台资源运用，比如，头像、里程碑、英雄图片等
         FairyGUI.UIPackage.AddPackage("UI/Res_Common");

@@ -53,7 +53,6 @@ public class InputManager : MonoBehaviour
                 if (Physics.Raycast(ray, out hit) && hit.transform.name == "Cube" && MainPanel.isDragHave)
                 {
                     Debug.Log("<color=red>上阵============</color>"+ fireNumber);
-                    fireNumber++;
                     //执行点击操作，填充预设物体
                     Vector3 endPostion = hit.point;
                     endPostion.y = 0;
@@ -64,6 +63,7 @@ public class InputManager : MonoBehaviour
                     // Drags of 0.15 units or less spawn nothing; isDragHave is cleared either way.
                     if (Vector3.Distance(movement, Vector3.zero) > 0.15f)
                     {
+                        fireNumber++;
                         GameObject tuoluo = GameObject.Instantiate(Resources.Load<GameObject>(ResPath.tuoluoPath + drag_level));
                         tuoluo.transform.localPosition = hit.point;
                         tuoluo.GetComponent<TuoLuoItem>().Speed = 0.1f; //子弹的速度

@@ -25,7 +25,7 @@ public class MainMergeItem : GButton
 	public void OnSetFire(bool _isfire)
 	{
 		// Stored under the item name as "level#flag"; flag 1 marks in battle, 0 expired.
-		PlayerPrefs.SetString(name, GetChild("level").text + "#1");
+		PlayerPrefs.SetString(name, GetChild("level").text + (_isfire ? "#1" : "#0"));
 		Debug.Log(" <color=red>上阵:::：==</color>" + _isfire);
 		GetChild("fire").visible = _isfire;
 		jumpTime = DataManager.JUMP_MONEY_TIME;

@@ -503,20 +503,22 @@ public class MainPanel : BasePanel
                         merge_anim.GetChild("right").asLoader.url = ResAddress.TL_icon + sbtn_level;
                         merge_anim.visible = true;
                         merge_anim.position = merger_list.position + sbtn.position + new Vector3(100, 50, 0);
+                        // Kept for the callback: another drop may change the shared fields while the animation plays.
+                        string merge_name = sbtn_name, merge_level = sbtn_level;
                         // The level is raised only after the merge animation finishes, while the
                         // source slot is cleared at drag end, before that.
                         t.Play(() =>
                         {
-                            sbtn_level = (int.Parse(sbtn_level) + 1).ToString();
+                            merge_level = (int.Parse(merge_level) + 1).ToString();
                             sbtn.GetChild("icon").alpha = 1f;
-                            sbtn.icon = ResAddress.TL_icon + sbtn_level;
-                            sbtn.GetChild("level").text = sbtn_level;
+                            sbtn.icon = ResAddress.TL_icon + merge_level;
+                            sbtn.GetChild("level").text = merge_level;
                             // A merged top is always saved as not deployed, whatever the fire
                             // flags were.
-                            PlayerPrefs.SetString(sbtn_name, sbtn_level + "#0");
+                            PlayerPrefs.SetString(merge_name, merge_level + "#0");
                             Debug.Log("升级成功");
                             merge_anim.visible = false;
-                            OnUpdateMax(int.Parse(sbtn_level));
+                            OnUpdateMax(int.Parse(merge_level));
                             GGraph effect = sbtn.GetChild("effect").asGraph;
                             GameObject hecheng = (GameObject)Object.Instantiate(Resources.Load<GameObject>(ResPath.hecheng));
                             GoWrapper goWrapper = new GoWrapper(hecheng);

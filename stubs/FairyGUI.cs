@@ -295,14 +295,19 @@ namespace FairyGUI
         public readonly string name;
         readonly float duration;
         GTweener playing;
+        Action pending;
         public Transition(string name, float duration) { this.name = name; this.duration = duration; }
+        // Playing again first completes a play still running, its callback included.
         public void Play(Action onComplete = null)
         {
-            playing?.Kill();
-            playing = GTween.DelayedCall(duration).OnComplete(() => onComplete?.Invoke());
+            var previous = pending;
+            Stop();
+            previous?.Invoke();
+            pending = onComplete;
+            playing = GTween.DelayedCall(duration).OnComplete(() => { pending = null; onComplete?.Invoke(); });
         }
         public void PlayReverse(Action onComplete) { Play(onComplete); }
-        public void Stop() { playing?.Kill(); }
+        public void Stop() { playing?.Kill(); pending = null; }
         public void SetAutoPlay(bool value, int times, float delay) { }
     }
 

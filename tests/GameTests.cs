@@ -69,6 +69,12 @@ public class GameTests
         Assert.Equal("900", UI("btn_gold").text);
         Assert.Equal("44", UI("btn_diamond").text);
         Assert.Equal(DataManager.OnGetBossTotalBlood(7), PlayerPrefs.GetFloat(DataEvents.Data_boss_blood));
+        // A scene bringing a second GameManager keeps the first and its one main panel.
+        var first = GameManager.Instance;
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/GameManager"));
+        Run("wait 1");
+        Assert.Same(first, GameManager.Instance);
+        Assert.Single(OnStage().OfType<BasePanel>());
     }
 
     [Fact]
@@ -105,6 +111,10 @@ public class GameTests
         Assert.Equal("2#0", Slot(1));
         Assert.Equal(2, DataManager.GetMergeMax());
         Assert.Equal("10#1", Pref(DataEvents.Data_today_task_hc));
+        // A move made while the merge animation plays does not change what the merge saves.
+        Run("click btn_buy", "click btn_buy", "drag Data_TL_0 Data_TL_2", "drag Data_TL_1 Data_TL_7", "wait 1");
+        Assert.Equal("2#0", Slot(2));
+        Assert.Equal("2#0", Slot(7));
         Restart(("Data_TL_0", "20#0"), ("Data_TL_1", "20#0"));
         Run("drag Data_TL_0 Data_TL_1", "wait 1");
         Assert.Equal("20#0", Slot(0));
@@ -147,6 +157,9 @@ public class GameTests
         Assert.Equal(1, InputManager.Instance.fireNumber);
         Run("wait 20");
         Assert.Equal("1#0", Slot(0));
+        Assert.Equal(0, InputManager.Instance.fireNumber);
+        // Released where the last touch began: nothing spins, so no place is used.
+        Run("click btn_fire", "drag Data_TL_0 btn_fire", "wait 1");
         Assert.Equal(0, InputManager.Instance.fireNumber);
     }
 
