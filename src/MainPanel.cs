@@ -504,7 +504,7 @@ public class MainPanel : BasePanel
                         merge_anim.visible = true;
                         merge_anim.position = merger_list.position + sbtn.position + new Vector3(100, 50, 0);
                         // Kept for the callback: another drop may change the shared fields while the animation plays.
-                        string merge_name = sbtn_name, merge_level = sbtn_level;
+                        string merge_level = sbtn_level;
                         // The level is raised only after the merge animation finishes, while the
                         // source slot is cleared at drag end, before that.
                         t.Play(() =>
@@ -515,7 +515,7 @@ public class MainPanel : BasePanel
                             sbtn.GetChild("level").text = merge_level;
                             // A merged top is always saved as not deployed, whatever the fire
                             // flags were.
-                            PlayerPrefs.SetString(merge_name, merge_level + "#0");
+                            PlayerPrefs.SetString(sbtn.name, merge_level + "#0");
                             Debug.Log("升级成功");
                             merge_anim.visible = false;
                             OnUpdateMax(int.Parse(merge_level));
