@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class AutoUI : BasePanel
 {
-    public AutoUI(string packageName, UIPanelType uiPanelTypeype, UIManager uiManager) : base(packageName, uiPanelTypeype, uiManager) { }
+    public AutoUI(string packageName, UIPanelType uiPanelType, UIManager uiManager) : base(packageName, uiPanelType, uiManager) { }
     protected override void OnInitPannel()
     {
         // Buying with diamonds is routed through the shop panel, closing this one first.

@@ -26,7 +26,7 @@ public class BossItem : MonoBehaviour
         gcom_bar = UIPackage.CreateObject("MainUI", "bossbar").asProgress;
         GRoot.inst.AddChild(gcom_bar);
     }
-    private void UptateSetXY()
+    private void UpdateSetXY()
     {
         var pos = Camera.main.WorldToScreenPoint(transform.position);
         // Unity screen y grows upward and FairyGUI's grows downward, so y is flipped before
@@ -63,7 +63,7 @@ public class BossItem : MonoBehaviour
         pos.y = 0;
         transform.position += pos; // 每次移动增加的距离
         transform.Rotate(new Vector3(0, Time.deltaTime*600, 0),Space.Self);
-        UptateSetXY();
+        UpdateSetXY();
     }
 
     private void OnCollisionEnter(Collision other)

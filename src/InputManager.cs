@@ -54,11 +54,11 @@ public class InputManager : MonoBehaviour
                 {
                     Debug.Log("<color=red>上阵============</color>"+ fireNumber);
                     //执行点击操作，填充预设物体
-                    Vector3 endPostion = hit.point;
-                    endPostion.y = 0;
+                    Vector3 endPosition = hit.point;
+                    endPosition.y = 0;
                     // Start minus end, negated below, so the top travels the way the finger moved,
                     // e.g. dragging from x=0 to x=2 sends it toward +x.
-                    Vector3 movement = startPosition - endPostion;//获取拖拽产生的位移
+                    Vector3 movement = startPosition - endPosition;//获取拖拽产生的位移
                     movement.y = 0;
                     // Drags of 0.15 units or less spawn nothing; isDragHave is cleared either way.
                     if (Vector3.Distance(movement, Vector3.zero) > 0.15f)
@@ -87,11 +87,11 @@ public class InputManager : MonoBehaviour
         if (fireNumber < DataManager.FIRE_NUMBER)
         {
             //执行点击操作，填充预设物体
-            Vector3 endPostion = pos;
-            endPostion.y = 0;
+            Vector3 endPosition = pos;
+            endPosition.y = 0;
             fireNumber++;
             GameObject tuoluo = GameObject.Instantiate(Resources.Load<GameObject>(ResPath.tuoluoPath + level));
-            tuoluo.transform.localPosition =endPostion;
+            tuoluo.transform.localPosition =endPosition;
             tuoluo.GetComponent<TuoLuoItem>().Speed = 0.1f; //子弹的速度
             // Unlike a drag, movement is used as given, not negated.
             tuoluo.GetComponent<TuoLuoItem>().Direction =movement.normalized;
@@ -108,9 +108,9 @@ public class InputManager : MonoBehaviour
             int bossId = PlayerPrefs.GetInt(DataEvents.Data_boss_level);
             // Boss ids above 1000 take their name from a random config entry 200-799, while blood
             // still uses the real bossId.
-            int bosslevlevel = (bossId <= 1000 ? bossId : UnityEngine.Random.Range(200, 800));
+            int bossDataId = (bossId <= 1000 ? bossId : UnityEngine.Random.Range(200, 800));
 
-            string tuoluoName = DataManager.cfg_bossdata[bosslevlevel].Name;
+            string tuoluoName = DataManager.cfg_bossdata[bossDataId].Name;
             PlayerPrefs.SetFloat(DataEvents.Data_boss_blood, DataManager.OnGetBossTotalBlood(bossId));
             boss_game = GameObject.Instantiate(Resources.Load<GameObject>(ResPath.bossPath + tuoluoName));
             boss_game.transform.localPosition = Vector3.zero;

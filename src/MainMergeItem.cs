@@ -16,9 +16,9 @@ public class MainMergeItem : GButton
 		// One effect instance per item, kept hidden until made visible.
 		GameObject comment = GameObject.Instantiate(Resources.Load<GameObject>(ResPath.hengcheng_tishi));
 		comment.transform.localPosition = Vector3.zero;
-		GoWrapper specialEffect1 = new GoWrapper(comment);
-		specialEffect1.gameObject.transform.localScale = UnityEngine.Vector3.one * 240;
-		graph.SetNativeObject(specialEffect1);
+		GoWrapper specialEffect = new GoWrapper(comment);
+		specialEffect.gameObject.transform.localScale = UnityEngine.Vector3.one * 240;
+		graph.SetNativeObject(specialEffect);
 		graph.visible = false;
 	}
 

@@ -39,7 +39,7 @@ public class MainPanel : BasePanel
     public static bool isDragHave;//是否是拖拽物体而且是有等级物体
     private GButton btn_gold;
     private GButton btn_diamond;
-    public MainPanel(string packageName, UIPanelType uiPanelTypeype, UIManager uiManager) : base(packageName, uiPanelTypeype, uiManager)
+    public MainPanel(string packageName, UIPanelType uiPanelType, UIManager uiManager) : base(packageName, uiPanelType, uiManager)
     {
         Instace = this;
     }
@@ -51,12 +51,12 @@ public class MainPanel : BasePanel
         Messenger.AddListener(DataEvents.Event_IsFire, OnFinishFire);//陀螺是否上阵成功
         //==============加载 脱落item======================
         UIObjectFactory.SetPackageItemExtension("ui://MainUI/main_merge", typeof(MainMergeItem));
-        Object msg = Resources.Load("Prefabs/zhanpan");
+        Object zhanpan = Resources.Load("Prefabs/zhanpan");
         GGraph gGraph = contentPane.GetChild("n17").asGraph;//地图节点 战斗场景
         Vector2 v = GRoot.inst.LocalToGlobal(gGraph.position);
         v.y = Screen.height - v.y;//实例化 战斗场景
         Vector3 worldTarget = Camera.main.ScreenToWorldPoint(v) + Camera.main.transform.position;
-        GameObject go = (GameObject)Object.Instantiate(msg);
+        GameObject go = (GameObject)Object.Instantiate(zhanpan);
         go.name = "BattleScene";
         go.transform.localPosition = Vector3.zero;
         Input.multiTouchEnabled = false;
@@ -171,25 +171,25 @@ public class MainPanel : BasePanel
     //检查上阵位置
     public bool isCheckFire()
     {
-        int obj = 0;
+        int fireCount = 0;
         for (int i = 0; i < merger_list.numItems; i++)
         {
 
             if (merger_list.GetChildAt(i).asButton.GetChild("fire").visible)
             {
-                obj++;
+                fireCount++;
             }
         }
 
         // At most five tops may be deployed at once; a count of five or more returns false.
-        return obj < 5;
+        return fireCount < 5;
     }
 
     //获得当前等级 购买价格
     public int GetBuyinfo()
     {
         int max = DataManager.GetMergeMax();
-        BigInteger nowGodl = BigInteger.Parse(DataManager.OnChangeGold(0));
+        BigInteger nowGold = BigInteger.Parse(DataManager.OnChangeGold(0));
         if (max - 4 > 0)
         {
             // The shop offers levels max-4 down to max-6 and picks the highest one the current
@@ -198,7 +198,7 @@ public class MainPanel : BasePanel
             for (int i = max - 4; i > max - 7; i--)
             {
                 int level = i + 1000;
-                if (level >= 1000 + 1 && nowGodl >= DataManager.OnGetTuoLuoBuyGold(level))
+                if (level >= 1000 + 1 && nowGold >= DataManager.OnGetTuoLuoBuyGold(level))
                 {
                     btn_buy.title = MathChange.OnChangeGlodNumber(DataManager.OnGetTuoLuoBuyGold(level).ToString());
                     btn_buy.enabled = true;
@@ -209,11 +209,11 @@ public class MainPanel : BasePanel
         }
         // The fallback level is max-7, floored at 1, and the button is disabled when that price is
         // not affordable.
-        int level2 = max - 7 > 0 ? max - 7 : 1;
-        btn_buy.enabled = nowGodl >= DataManager.OnGetTuoLuoBuyGold(level2 + 1000) ? true : false;
-        btn_buy.title = MathChange.OnChangeGlodNumber(DataManager.OnGetTuoLuoBuyGold(level2 + 1000).ToString());
-        btn_buy.icon = "ui://Res_Common/" + level2;
-        return level2;
+        int fallback_level = max - 7 > 0 ? max - 7 : 1;
+        btn_buy.enabled = nowGold >= DataManager.OnGetTuoLuoBuyGold(fallback_level + 1000) ? true : false;
+        btn_buy.title = MathChange.OnChangeGlodNumber(DataManager.OnGetTuoLuoBuyGold(fallback_level + 1000).ToString());
+        btn_buy.icon = "ui://Res_Common/" + fallback_level;
+        return fallback_level;
     }
     //state  1 金币购买  2：钻石购买  0  免费
     public void BuyTuoLuo(int level, int state, int diamond)
@@ -268,13 +268,13 @@ public class MainPanel : BasePanel
         int bossLevel = PlayerPrefs.GetInt(DataEvents.Data_boss_level);
         contentPane.GetChild("txt_level").text = bossLevel.ToString();
         //血量变化
-        float bossbd = PlayerPrefs.GetFloat(DataEvents.Data_boss_blood) - blood;
-        float velue = bossbd / DataManager.OnGetBossTotalBlood(bossLevel);
-        contentPane.GetChild("boss_blood").asImage.fillAmount = velue;
-        PlayerPrefs.SetFloat(DataEvents.Data_boss_blood, bossbd);
+        float bossBlood = PlayerPrefs.GetFloat(DataEvents.Data_boss_blood) - blood;
+        float bloodRatio = bossBlood / DataManager.OnGetBossTotalBlood(bossLevel);
+        contentPane.GetChild("boss_blood").asImage.fillAmount = bloodRatio;
+        PlayerPrefs.SetFloat(DataEvents.Data_boss_blood, bossBlood);
         // The boss dies only once the ratio drops below zero, so an exact zero keeps it alive
         // until the next hit.
-        if (velue < 0)
+        if (bloodRatio < 0)
         {
             Debug.Log("boss  die");
             // Every fifth boss level marks a daily reward entry before the level is advanced.
@@ -588,11 +588,11 @@ public class MainPanel : BasePanel
                         PlayerPrefs.SetString(btn.name, btn.GetChild("level").text + "#" + 1);
                         ((MainMergeItem)btn).OnSetFire(true);
                         RaycastHit hit;
-                        var W = GRoot.inst.LocalToGlobal(targetPos);
+                        var screenPos = GRoot.inst.LocalToGlobal(targetPos);
                         // FairyGUI's y axis points down while screen coordinates point up, so y is
                         // flipped before raycasting.
-                        W.y = Screen.height - W.y;
-                        if (Physics.Raycast(Camera.main.ScreenPointToRay(W), out hit))
+                        screenPos.y = Screen.height - screenPos.y;
+                        if (Physics.Raycast(Camera.main.ScreenPointToRay(screenPos), out hit))
                         {
                             Debug.Log("自动上阵===" + hit.point);
                             Vector3 dir = new Vector3(targetPos.x, 0, targetPos.y) - new Vector3(btn.position.x, 0, btn.position.y);
@@ -665,8 +665,8 @@ public class MainPanel : BasePanel
                 effect.SetNativeObject(goWrapper);
                 Object.Destroy(goWrapper.gameObject, 2f);
                 OnDataHeCheng();
-                NAudioClip aduioClip = (NAudioClip)UIPackage.GetItemAssetByURL("ui://AudioClips/mergeClip");
-                GRoot.inst.PlayOneShotSound(aduioClip.nativeClip);
+                NAudioClip audioClip = (NAudioClip)UIPackage.GetItemAssetByURL("ui://AudioClips/mergeClip");
+                GRoot.inst.PlayOneShotSound(audioClip.nativeClip);
             });
             // The 1-second re-arm is shorter than the 0.7-second flight plus frame timing, so a
             // new pair can start just after the previous tween ends.

@@ -5,7 +5,7 @@ using UnityEngine;
 public class OfflineUI : BasePanel
 {
     public static BigInteger total_gold;
-    public OfflineUI(string packageName, UIPanelType uiPanelTypeype, UIManager uiManager) : base(packageName, uiPanelTypeype, uiManager)
+    public OfflineUI(string packageName, UIPanelType uiPanelType, UIManager uiManager) : base(packageName, uiPanelType, uiManager)
     {
 
 

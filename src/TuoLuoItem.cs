@@ -30,26 +30,26 @@ public class TuoLuoItem : MonoBehaviour
         // Lifetime is capped; OnDisable then gives the fire slot back.
         Destroy(gameObject, DataManager.JUMP_MONEY_TIME);
     }
-    private void UptateSetXY()
+    private void OnShowAddGold()
     {
-        var gcom_bar = UIPackage.CreateObject("MainUI", "addgold").asCom;
-        GRoot.inst.AddChild(gcom_bar);
+        var gcom_addgold = UIPackage.CreateObject("MainUI", "addgold").asCom;
+        GRoot.inst.AddChild(gcom_addgold);
         DataManager.OnVibrate();
-        gcom_bar.GetChild("title").text = "+"+gold;
+        gcom_addgold.GetChild("title").text = "+"+gold;
         var pos = Camera.main.WorldToScreenPoint(transform.position);
         pos.y = Screen.height - pos.y;
         Vector2 v = GRoot.inst.GlobalToLocal(pos);
-        gcom_bar.position = v + new Vector2(-gcom_bar.actualWidth / 2, -gcom_bar.height / 2 - 100);
+        gcom_addgold.position = v + new Vector2(-gcom_addgold.actualWidth / 2, -gcom_addgold.height / 2 - 100);
 
 
         // Label rises 200 units over one second; gold is credited only when the tween completes.
-        GTween.To(gcom_bar.position, gcom_bar.position + new Vector3(0f, -200, 0), 1)
+        GTween.To(gcom_addgold.position, gcom_addgold.position + new Vector3(0f, -200, 0), 1)
             .OnUpdate((GTweener tweener)=> {
-                gcom_bar.position = tweener.value.vec2;
+                gcom_addgold.position = tweener.value.vec2;
             })
             .OnComplete(() => {
                 MainPanel.Instace.OnGetGold(gold);
-                gcom_bar.Dispose();
+                gcom_addgold.Dispose();
             });
     }
     private void OnDisable()
@@ -88,7 +88,7 @@ public class TuoLuoItem : MonoBehaviour
 
                 huohua_parent.transform.position = other.contacts[0].point;
                 Destroy(huohua_parent, 1);
-                UptateSetXY();
+                OnShowAddGold();
             }
         }
     }
