@@ -8,7 +8,7 @@ public class CongigsData : MonoBehaviour
     void Start()
     {
         // Resources.Load returns null for a missing asset, so ToString would throw here.
-        string str= (Resources.Load(ResPath.tuoluobasePath)).ToString();
+        string str= Resources.Load(ResPath.tuoluobasePath).ToString();
 
         Debug.Log("tuoluobase==="+ str);
         
@@ -18,7 +18,7 @@ public class CongigsData : MonoBehaviour
 
         foreach (TuoLuoBase item in roots)
         {
-            Debug.Log((item.ID) + "   +    " + (item));
+            Debug.Log(item.ID + "   +    " + item);
         }
 
 

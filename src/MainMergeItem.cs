@@ -17,7 +17,7 @@ public class MainMergeItem : GButton
 		GameObject comment = GameObject.Instantiate(Resources.Load<GameObject>(ResPath.hengcheng_tishi));
 		comment.transform.localPosition = Vector3.zero;
 		GoWrapper specialEffect = new GoWrapper(comment);
-		specialEffect.gameObject.transform.localScale = UnityEngine.Vector3.one * 240;
+		specialEffect.gameObject.transform.localScale = Vector3.one * 240;
 		graph.SetNativeObject(specialEffect);
 		graph.visible = false;
 	}

@@ -210,7 +210,7 @@ public class MainPanel : BasePanel
         // The fallback level is max-7, floored at 1, and the button is disabled when that price is
         // not affordable.
         int fallback_level = max - 7 > 0 ? max - 7 : 1;
-        btn_buy.enabled = nowGold >= DataManager.OnGetTuoLuoBuyGold(fallback_level + 1000) ? true : false;
+        btn_buy.enabled = nowGold >= DataManager.OnGetTuoLuoBuyGold(fallback_level + 1000);
         btn_buy.title = MathChange.OnChangeGlodNumber(DataManager.OnGetTuoLuoBuyGold(fallback_level + 1000).ToString());
         btn_buy.icon = "ui://Res_Common/" + fallback_level;
         return fallback_level;
@@ -280,7 +280,7 @@ public class MainPanel : BasePanel
             // Every fifth boss level marks a daily reward entry before the level is advanced.
             if (bossLevel % 5 == 0)//击杀5关boss  随机奖励
             {
-                PlayerPrefs.SetString(DataEvents.Data_today_level_ + bossLevel, "1" + "#" + "1");
+                PlayerPrefs.SetString(DataEvents.Data_today_level_ + bossLevel, "1#1");
             }
             PlayerPrefs.SetInt(DataEvents.Data_boss_level, bossLevel + 1);
             OnGetDiamond(2);
@@ -449,7 +449,7 @@ public class MainPanel : BasePanel
                 merge_state = TuoLuoState.DELETE;
                 Debug.Log("分解得到金币==" + gbtn_level);
                 GGraph effect = sbtn.GetChild("effect").asGraph;
-                GameObject jinbi = (GameObject)Object.Instantiate(Resources.Load<GameObject>(ResPath.jinbihuishou));
+                GameObject jinbi = Object.Instantiate(Resources.Load<GameObject>(ResPath.jinbihuishou));
                 jinbi.transform.localPosition = Vector3.zero;
 
                 GoWrapper goWrapper = new GoWrapper(jinbi);
@@ -520,7 +520,7 @@ public class MainPanel : BasePanel
                             merge_anim.visible = false;
                             OnUpdateMax(int.Parse(merge_level));
                             GGraph effect = sbtn.GetChild("effect").asGraph;
-                            GameObject hecheng = (GameObject)Object.Instantiate(Resources.Load<GameObject>(ResPath.hecheng));
+                            GameObject hecheng = Object.Instantiate(Resources.Load<GameObject>(ResPath.hecheng));
                             GoWrapper goWrapper = new GoWrapper(hecheng);
                             goWrapper.gameObject.transform.localScale = Vector3.one * 60;
                             effect.SetNativeObject(goWrapper);
@@ -659,7 +659,7 @@ public class MainPanel : BasePanel
                 DelBtnInfo(fireBtn);
                 OnUpdateMax(next_level);
                 GGraph effect = mergerBtn.GetChild("effect").asGraph;
-                GameObject hecheng = (GameObject)Object.Instantiate(Resources.Load<GameObject>(ResPath.hecheng));
+                GameObject hecheng = Object.Instantiate(Resources.Load<GameObject>(ResPath.hecheng));
                 GoWrapper goWrapper = new GoWrapper(hecheng);
                 goWrapper.gameObject.transform.localScale = Vector3.one * 60;
                 effect.SetNativeObject(goWrapper);
