@@ -181,8 +181,8 @@ public class MainPanel : BasePanel
             }
         }
 
-        // At most five tops may be deployed at once; a count of five or more returns false.
-        return fireCount < 5;
+        // At most FIRE_NUMBER tops may be deployed at once; a count at or above it returns false.
+        return fireCount < DataManager.FIRE_NUMBER;
     }
 
     //获得当前等级 购买价格
@@ -202,7 +202,7 @@ public class MainPanel : BasePanel
                 {
                     btn_buy.title = MathChange.OnChangeGlodNumber(DataManager.OnGetTuoLuoBuyGold(level).ToString());
                     btn_buy.enabled = true;
-                    btn_buy.icon = "ui://Res_Common/" + i;
+                    btn_buy.icon = ResAddress.TL_icon + i;
                     return i;
                 }
             }
@@ -212,7 +212,7 @@ public class MainPanel : BasePanel
         int fallback_level = max - 7 > 0 ? max - 7 : 1;
         btn_buy.enabled = nowGold >= DataManager.OnGetTuoLuoBuyGold(fallback_level + 1000);
         btn_buy.title = MathChange.OnChangeGlodNumber(DataManager.OnGetTuoLuoBuyGold(fallback_level + 1000).ToString());
-        btn_buy.icon = "ui://Res_Common/" + fallback_level;
+        btn_buy.icon = ResAddress.TL_icon + fallback_level;
         return fallback_level;
     }
     //state  1 金币购买  2：钻石购买  0  免费
