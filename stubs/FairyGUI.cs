@@ -295,19 +295,15 @@ namespace FairyGUI
         public readonly string name;
         readonly float duration;
         GTweener playing;
-        Action pending;
         public Transition(string name, float duration) { this.name = name; this.duration = duration; }
         // Playing again first completes a play still running, its callback included.
         public void Play(Action onComplete = null)
         {
-            var previous = pending;
-            Stop();
-            previous?.Invoke();
-            pending = onComplete;
-            playing = GTween.DelayedCall(duration).OnComplete(() => { pending = null; onComplete?.Invoke(); });
+            playing?.Kill(true);
+            playing = GTween.DelayedCall(duration).OnComplete(() => onComplete?.Invoke());
         }
         public void PlayReverse(Action onComplete) { Play(onComplete); }
-        public void Stop() { playing?.Kill(); pending = null; }
+        public void Stop() { playing?.Kill(); }
         public void SetAutoPlay(bool value, int times, float delay) { }
     }
 
@@ -327,7 +323,13 @@ namespace FairyGUI
         Action onComplete;
         public GTweener OnUpdate(Action<GTweener> callback) { onUpdate = callback; return this; }
         public GTweener OnComplete(Action callback) { onComplete = callback; return this; }
-        public void Kill() { killed = true; }
+        // complete: a tween still running calls its OnComplete first.
+        public void Kill(bool complete = false)
+        {
+            if (killed) return;
+            killed = true;
+            if (complete) onComplete?.Invoke();
+        }
         internal void Step()
         {
             elapsed += Time.deltaTime;
